@@ -1,0 +1,27 @@
+using System;
+using MysteryCipher.Ciphers;
+using Xunit;
+
+namespace FileEncrypter.Tests
+{
+    /// <summary>
+    /// The library's 16-bit block cipher, called as other code calls it
+    /// </summary>
+    public class MysteryCipher1Tests
+    {
+        /// <summary>
+        /// Rounds plus whitening for four keys, whitening alone for one, and no block above 16 bits
+        /// </summary>
+        [Fact]
+        public void EncryptsAndDecryptsBlocks()
+        {
+            var cipher = new MysteryCipher1();
+            var roundkeys = new[] { 100, 200, 300, 400 };
+
+            Assert.Equal(0x5AB5, cipher.Encrypt(0x1234, roundkeys));
+            Assert.Equal(0x1234, cipher.Decrypt(0x5AB5, roundkeys));
+            Assert.Equal(0xABC8, cipher.Encrypt(0xABCD, new[] { 5 }));
+            Assert.Throws<Exception>(() => cipher.Encrypt(0x10000, roundkeys));
+        }
+    }
+}
