@@ -10,7 +10,7 @@ namespace FileEncrypter.Tests
     public class MysteryCipher1Tests
     {
         /// <summary>
-        /// Rounds plus whitening for four keys, whitening alone for one, and no block above 16 bits
+        /// Rounds plus whitening for four keys, whitening alone for one, no block above 16 bits, and an even-length array back whole
         /// </summary>
         [Fact]
         public void EncryptsAndDecryptsBlocks()
@@ -22,6 +22,7 @@ namespace FileEncrypter.Tests
             Assert.Equal(0x1234, cipher.Decrypt(0x5AB5, roundkeys));
             Assert.Equal(0xABC8, cipher.Encrypt(0xABCD, new[] { 5 }));
             Assert.Throws<Exception>(() => cipher.Encrypt(0x10000, roundkeys));
+            Assert.Equal(new byte[] { 1, 2 }, cipher.Decrypt(cipher.Encrypt(new byte[] { 1, 2 }, roundkeys), roundkeys));
         }
     }
 }

@@ -11,7 +11,7 @@ namespace FileEncrypter.Tests
     /// </summary>
     public class ProgramTests : IDisposable
     {
-        private const string CiphertextHex = "362bbe5038bc9132e8f0af01c5ed8aa305753118";
+        private const string CiphertextHex = "362bbe5038bc9132e8f0af01c5ed8aa305756358";
 
         private readonly string directory = Directory.CreateTempSubdirectory("FileEncrypterTests").FullName;
 
@@ -56,7 +56,7 @@ namespace FileEncrypter.Tests
         }
 
         /// <summary>
-        /// -e pads the file to an even length and writes its CBC ciphertext
+        /// -e pads the file to an even length with the count of padding bytes and writes its CBC ciphertext
         /// </summary>
         [Fact]
         public void EncryptsFile()
@@ -73,7 +73,7 @@ namespace FileEncrypter.Tests
         }
 
         /// <summary>
-        /// -d gives back the plaintext with the padding byte that encryption added
+        /// -d gives back the plaintext without the padding that encryption added
         /// </summary>
         [Fact]
         public void DecryptsFile()
@@ -84,8 +84,8 @@ namespace FileEncrypter.Tests
 
             var printed = Run("-d", "-k", "100", "200", "300", "400", "-i", input, "-o", output);
 
-            Assert.Contains("Successfully written 20 bytes", printed);
-            Assert.Equal(Encoding.ASCII.GetBytes("Hello, world! 12345\0"), File.ReadAllBytes(output));
+            Assert.Contains("Successfully written 19 bytes", printed);
+            Assert.Equal(Encoding.ASCII.GetBytes("Hello, world! 12345"), File.ReadAllBytes(output));
         }
 
         /// <summary>

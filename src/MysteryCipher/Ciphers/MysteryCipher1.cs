@@ -123,13 +123,12 @@ namespace MysteryCipher.Ciphers
         /// <returns>ciphertext</returns>
         public byte[] Encrypt(byte[] plaintext, int[] roundkeys)
         {
-            if ((plaintext.Length % 2) == 1)
-            {
-                //Add one extra padding byte
-                var tmp = new byte[plaintext.Length + 1];
-                Array.Copy(plaintext, tmp, plaintext.Length);
-                plaintext = tmp;
-            }
+            //Add one or two padding bytes, each holding the number of padding bytes
+            var padding = 2 - (plaintext.Length % 2);
+            var tmp = new byte[plaintext.Length + padding];
+            Array.Copy(plaintext, tmp, plaintext.Length);
+            tmp[tmp.Length - padding] = tmp[tmp.Length - 1] = (byte)padding;
+            plaintext = tmp;
             var result = new byte[plaintext.Length];
             ushort previousCipherblock = 0; //same as IV
 
@@ -191,6 +190,8 @@ namespace MysteryCipher.Ciphers
                 result[i] = temp[0];
                 result[i + 1] = temp[1];
             }
+            //Remove the padding bytes that encryption added
+            Array.Resize(ref result, result.Length - result[result.Length - 1]);
             return result;
         }
     }
