@@ -178,7 +178,7 @@ namespace MysteryCipher.Ciphers
                 var cipherblock = BitConverter.ToUInt16(ciphertext, i);
 
                 //Decrypt block with CBC-Xor
-                var plaintextblock = (ushort)(((ushort)Decrypt(cipherblock, roundkeys)) ^ previousCipherblock);
+                var plaintextblock = (ushort)(Decrypt(cipherblock, roundkeys) ^ previousCipherblock);
 
                 //Set that the current cipherblocks is the next reference
                 previousCipherblock = cipherblock;
